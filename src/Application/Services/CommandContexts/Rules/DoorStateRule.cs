@@ -147,30 +147,30 @@ namespace Ixdalin.Access.Api.Application.Services.CommandContexts.Rules
                 // here does not stop the loop.
                 switch (state.TypeId)
                 {
-                    case StateTypes.DoorBolt:
+                    case StateTypeIds.TypeDoorBolt:
 
                         // If locked, no commands should show expect restore configuration.
-                        if (state.Value == StateConstants.DoorBoltLocked)
+                        if (state.Value == StateValues.ValueLocked)
                         {
                             context.SetNotAllowed(ReasonType.Transient, ct => ct.Id != CommandTypes.DoorRestoreConfiguration);
                             return;
                         }
 
                         break;
-                    case StateTypes.DeviceMode:
+                    case StateTypeIds.TypeDeviceMode:
 
                         // If blocked, no commands should show expect restore configuration and unblock door.
-                        if (state.Value == StateConstants.DoorModeBlock)
+                        if (state.Value == StateValues.ValueBlock)
                         {
                             context.SetNotAllowed(ReasonType.Transient, ct => ct.Id != CommandTypes.DoorUnblock && ct.Id != CommandTypes.DoorRestoreConfiguration);
                             return;
                         }
-                        else if (state.Value == StateConstants.DoorModeManual)
+                        else if (state.Value == StateValues.ValueManual)
                         {
                             context.SetNotAllowed(ReasonType.Transient, ct => ct.Id != CommandTypes.DisableManualModeDoor && ct.Id != CommandTypes.DoorRestoreConfiguration);
                             return;
                         }
-                        else if (state.Value == StateConstants.DoorModePermOpen)
+                        else if (state.Value == StateValues.ValuePermOpen)
                         {
                             context.SetNotAllowed(ReasonType.Transient, ct => ct.Id != CommandTypes.DisablePermanentOpen && ct.Id != CommandTypes.DoorRestoreConfiguration);
                             return;

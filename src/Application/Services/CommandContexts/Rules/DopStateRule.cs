@@ -3,6 +3,7 @@ namespace Ixdalin.Access.Api.Application.Services.CommandContexts.Rules
     using System;
     using System.Linq;
     using System.Threading.Tasks;
+    using Ixdalin.Access.Api.Application.Services.CommandContexts.Constants;
     using Ixdalin.Access.Api.Application.Services.CommandContexts.RuleHelpers;
     using Ixdalin.Access.Api.Models.ContextualCommands;
     using Ixdalin.MessageBroker.Contracts.Payloads;
@@ -107,12 +108,12 @@ namespace Ixdalin.Access.Api.Application.Services.CommandContexts.Rules
             {
                 // A set signal leaves only the clear command, and a not-set signal leaves only the
                 // set command. The first LacSignal state decides and ends the rule.
-                if (state.TypeId == StateTypes.LacSignal && state.Value == StateConstants.LacSignalSet)
+                if (state.TypeId == StateTypeIds.TypeLacSignal && state.Value == StateValues.ValueSignalSet)
                 {
                     context.SetNotAllowed(ReasonType.Transient, ct => ct.Id != CommandTypes.ClearDigitalOutput);
                     return;
                 }
-                else if (state.TypeId == StateTypes.LacSignal && state.Value == StateConstants.LacSignalNotSet)
+                else if (state.TypeId == StateTypeIds.TypeLacSignal && state.Value == StateValues.ValueSignalNotSet)
                 {
                     context.SetNotAllowed(ReasonType.Transient, ct => ct.Id != CommandTypes.SetDigitalOutput);
                     return;

@@ -3,6 +3,7 @@ namespace Ixdalin.Access.Api.Application.Services.CommandContexts.Rules
     using System;
     using System.Linq;
     using System.Threading.Tasks;
+    using Ixdalin.Access.Api.Application.Services.CommandContexts.Constants;
     using Ixdalin.Access.Api.Application.Services.CommandContexts.RuleHelpers;
     using Ixdalin.MessageBroker.Contracts.Payloads;
     using Microsoft.Extensions.Logging;
@@ -69,7 +70,7 @@ namespace Ixdalin.Access.Api.Application.Services.CommandContexts.Rules
             {
                 // An offline Connection state disables all commands, but only breaks the loop: the
                 // TLS check below still runs and can re-allow SecureSendKey.
-                if (state.TypeId == StateTypes.Connection && state.Value == StateConstants.ConnectionOffline)
+                if (state.TypeId == StateTypeIds.TypeConnection && state.Value == StateValues.ValueOffline)
                 {
                     context.SetNotAllowed(ReasonType.Transient);
                     break;
@@ -77,7 +78,7 @@ namespace Ixdalin.Access.Api.Application.Services.CommandContexts.Rules
             }
 
             // Enable/Disable secure send key command according to the TLS connection and provision timeout value.
-            foreach (var state in states.Where(state => state.TypeId == StateTypes.TlsConnection))
+            foreach (var state in states.Where(state => state.TypeId == StateTypeIds.TypeLacTLSConnection))
             {
                 // The property key is looked up in lowercase, "provisiontimeout". When the key is
                 // missing, the same literal used in the comparison below is substituted, so a
@@ -89,7 +90,7 @@ namespace Ixdalin.Access.Api.Application.Services.CommandContexts.Rules
 
                 // SecureSendKey is allowed only when the TLS connection is faulted and the timeout
                 // equals that literal. With several TLS states, the last one processed decides.
-                if (state.Value == StateConstants.TlsConnectionFaulted && timeout == "20000101000000W")
+                if (state.Value == StateValues.ValueFaulted && timeout == "20000101000000W")
                 {
                     context.SetAllowed(ct => ct.Id == CommandTypes.SecureSendKey);
                 }

@@ -3,6 +3,7 @@ namespace Ixdalin.Access.Api.Application.Services.CommandContexts.Rules
     using System;
     using System.Linq;
     using System.Threading.Tasks;
+    using Ixdalin.Access.Api.Application.Services.CommandContexts.Constants;
     using Ixdalin.Access.Api.Application.Services.CommandContexts.RuleHelpers;
     using Ixdalin.MessageBroker.Contracts.Payloads;
     using Microsoft.Extensions.Logging;
@@ -53,14 +54,14 @@ namespace Ixdalin.Access.Api.Application.Services.CommandContexts.Rules
             // on ahead of an offline Connection therefore only disables the enable command.
             foreach (var state in states)
             {
-                if (state.TypeId == StateTypes.Connection && state.Value == StateConstants.ConnectionOffline)
+                if (state.TypeId == StateTypeIds.TypeConnection && state.Value == StateValues.ValueOffline)
                 {
                         // All commands are disabled
                         context.SetNotAllowed(ReasonType.Transient);
                         return;
                 }
 
-                if (state.TypeId == StateTypes.MacMode && state.Value == StateConstants.MacModeSlave)
+                if (state.TypeId == StateTypeIds.TypeMacMode && state.Value == StateValues.ValueSlave)
                 {
                         // All commands are disabled
                         context.SetNotAllowed(ReasonType.Transient);
@@ -69,14 +70,14 @@ namespace Ixdalin.Access.Api.Application.Services.CommandContexts.Rules
 
                 // Each ASM value disables only the command that would set the value it already
                 // has.
-                if (state.TypeId == StateTypes.Asm && state.Value == StateConstants.AsmOn)
+                if (state.TypeId == StateTypeIds.TypeAsm && state.Value == StateValues.ValueOn)
                 {
                         // Disable to enable
                         context.SetNotAllowed(ReasonType.Transient, ct => ct.Id == CommandTypes.MacEnableAccessSequenceMonitoring);
                         return;
                 }
 
-                if (state.TypeId == StateTypes.Asm && state.Value == StateConstants.AsmOff)
+                if (state.TypeId == StateTypeIds.TypeAsm && state.Value == StateValues.ValueOff)
                 {
                         // Disable to disable
                         context.SetNotAllowed(ReasonType.Transient, ct => ct.Id == CommandTypes.MacDisableAccessSequenceMonitoring);
@@ -85,7 +86,7 @@ namespace Ixdalin.Access.Api.Application.Services.CommandContexts.Rules
             }
 
             // If no state reports ASM, disable the command that disables it
-            if (states.All(x => x.TypeId != StateTypes.Asm))
+            if (states.All(x => x.TypeId != StateTypeIds.TypeAsm))
             {
                 // Reached only when no state returned early; with no ASM state at all, the disable
                 // command is blocked.
