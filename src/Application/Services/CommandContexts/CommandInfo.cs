@@ -109,8 +109,8 @@ namespace Ixdalin.Access.Api.Application.Services.CommandContexts
         }
 
         /// <summary>
-        /// Any reason type not listed here throws, so adding a value to ReasonType needs a matching
-        /// resource entry.
+        /// Every reason type has its resource text here; a value added to ReasonType needs a case
+        /// and a resource entry of its own, or it throws.
         /// </summary>
         private static string GetReasonText(ReasonType reasonType)
         {
@@ -121,6 +121,12 @@ namespace Ixdalin.Access.Api.Application.Services.CommandContexts
                 ReasonType.NotValidForConfiguration => Resources.ReasonType_NotValidForConfiguration,
                 ReasonType.NotValidForDeviceState  => Resources.ReasonType_NotValidForDeviceState,
                 ReasonType.NoPermission            => Resources.ReasonType_NoPermission,
+                ReasonType.Transient               => Resources.ReasonType_Transient,
+                ReasonType.NotConfigured           => Resources.ReasonType_NotConfigured,
+                ReasonType.DoesNotApply            => Resources.ReasonType_DoesNotApply,
+                ReasonType.Disabled                => Resources.ReasonType_Disabled,
+                ReasonType.UnsupportedByDevice     => Resources.ReasonType_UnsupportedByDevice,
+                ReasonType.Offline                 => Resources.ReasonType_Offline,
                 _                                  => throw new ArgumentOutOfRangeException(nameof(reasonType), reasonType, "Unknown reason type"),
             };
         }
