@@ -92,7 +92,6 @@ namespace Ixdalin.Access.Api.Consumers
             using (var stream = new MemoryStream(base64Image))
             using (var resizedImage = new MemoryStream())
             {
-                stream.Write(base64Image, 0, base64Image.Length);
                 var image = System.Drawing.Image.FromStream(stream, true);
                 var resized = ScaleImage(image, maxWidth, maxHeight);
                 resized.Save(resizedImage, ImageFormat.Png);
