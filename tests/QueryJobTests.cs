@@ -1,6 +1,19 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Ixdalin.MessageBroker.Contracts.Commands.Versions;
+using Ixdalin.MessageBroker.Contracts.Facts.Versions;
+using Ixdalin.MessageBroker.Contracts.RequestResponse.Areas;
+using Ixdalin.MessageBroker.Contracts.RequestResponse.AreaTypes;
+using Ixdalin.MessageBroker.Contracts.RequestResponse.Cards;
+using Ixdalin.MessageBroker.Contracts.RequestResponse.CommandTypes;
+using Ixdalin.MessageBroker.Contracts.RequestResponse.CredentialHolders;
+using Ixdalin.MessageBroker.Contracts.RequestResponse.Credentials;
 using Ixdalin.MessageBroker.Contracts.RequestResponse.Devices;
+using Ixdalin.MessageBroker.Contracts.RequestResponse.DeviceTypes;
+using Ixdalin.MessageBroker.Contracts.RequestResponse.EventTypes;
+using Ixdalin.MessageBroker.Contracts.RequestResponse.ThreatLevels;
+using MassTransit;
 using Xunit;
 
 namespace Ixdalin.Access.Api.Tests
@@ -15,14 +28,191 @@ namespace Ixdalin.Access.Api.Tests
             _bus = bus;
         }
 
+        private static object Request(string division, int? pageSize = null, string cursor = null) =>
+            new { DomainId = "ACE", UserContext = BusFixture.User(division), PageSize = pageSize, Cursor = cursor };
+
         [Fact]
-        public async Task Devices_AreThoseOfTheGrantedDivisions()
+        public async Task AreaTypes_AreTheFourAceAreaTypes()
         {
-            var response = await _bus.RequestAsync<IDevicesRequest, IDevicesResponse>(
-                new { DomainId = "ACE", UserContext = BusFixture.User("DIV-B") });
+            var response = await _bus.RequestAsync<IAreaTypesRequest, IAreaTypesResponse>(new { DomainId = "ACE" });
+
+            Assert.Equal(new[] { "Area", "AreaWithLockOnly", "OccupanciAreaWithDualAuthMan", "OccupanciAreaWithDualAuthScan" },
+                response.AreaTypes.Select(t => t.Id));
+        }
+
+        [Fact]
+        public async Task CommandTypes_FollowingTheCursorGivesEveryCommandTypeOnce()
+        {
+            var ids = new List<string>();
+            string cursor = null;
+            do
+            {
+                var page = await _bus.RequestAsync<ICommandTypesRequest, ICommandTypesResponse>(Request("DIV-A", 10, cursor));
+                Assert.InRange(page.CommandTypes.Count, 1, 10);
+                ids.AddRange(page.CommandTypes.Select(c => c.Id));
+                cursor = page.PagingResponse.NextCursor;
+            }
+            while (cursor != null);
+
+            Assert.Equal(27, ids.Distinct().Count());
+            Assert.Equal(27, ids.Count);
+            Assert.Equal("DoorGrantAccessIn", ids[0]);
+        }
+
+        [Fact]
+        public async Task DeviceTypes_AreAnswered()
+        {
+            var response = await _bus.RequestAsync<IDeviceTypesRequest, IDeviceTypesResponse>(Request("DIV-A", 2));
+
+            Assert.Equal(new[] { "MAC", "REDUNDANT_MAC" }, response.DeviceTypes.Select(t => t.Id));
+            Assert.Equal("DeviceFamilies.MainAccessController", response.DeviceTypes[0].DeviceFamily);
+            Assert.Equal("2", response.PagingResponse.NextCursor);
+        }
+
+        [Fact]
+        public async Task Devices_AreThoseOfTheGrantedDivisionsOnly()
+        {
+            var response = await _bus.RequestAsync<IDevicesRequest, IDevicesResponse>(Request("DIV-B"));
 
             Assert.Equal(new[] { "MAC-R", "DOOR-B" }, response.Devices.Select(d => d.Id));
             Assert.Null(response.PagingResponse.NextCursor);
+        }
+
+        [Fact]
+        public async Task Devices_ThePageAfterTheCursorHoldsTheNextDevices()
+        {
+            var response = await _bus.RequestAsync<IDevicesRequest, IDevicesResponse>(Request("DIV-A", 2, "2"));
+
+            Assert.Equal(new[] { "LAC-1", "ENT-1" }, response.Devices.Select(d => d.Id));
+            Assert.Equal("4", response.PagingResponse.NextCursor);
+        }
+
+        [Fact]
+        public async Task Devices_ForAUserWithoutDivisions_AreNone()
+        {
+            var response = await _bus.RequestAsync<IDevicesRequest, IDevicesResponse>(
+                new { DomainId = "ACE", UserContext = new { } });
+
+            Assert.Empty(response.Devices);
+        }
+
+        [Fact]
+        public async Task RedundantMac_IsFoundOnlyWithinTheGrantedDivisions()
+        {
+            var divisionA = await _bus.RequestAsync<IDevicesRedundantMacRequest, IDevicesRedundantMacResponse>(Request("DIV-A"));
+            var divisionB = await _bus.RequestAsync<IDevicesRedundantMacRequest, IDevicesRedundantMacResponse>(Request("DIV-B"));
+
+            Assert.False(divisionA.HasRedundantMac);
+            Assert.True(divisionB.HasRedundantMac);
+        }
+
+        [Fact]
+        public async Task EventTypes_AreMappedToPayloads()
+        {
+            var response = await _bus.RequestAsync<IEventTypesRequest, IEventTypesResponse>(Request("DIV-A", 2));
+
+            Assert.Equal(new[] { "AccessGranted", "AccessDenied" }, response.EventTypes.Select(e => e.Id));
+            Assert.Equal("EventCategories.AccessDenied", response.EventTypes[1].Category);
+            Assert.Equal("2", response.PagingResponse.NextCursor);
+        }
+
+        [Fact]
+        public async Task ThreatLevels_AreAllLevelsOfTheSystem()
+        {
+            var response = await _bus.RequestAsync<IThreatLevelsRequest, IThreatLevelsResponse>(Request("DIV-A"));
+
+            Assert.Equal(new[] { 1, 2, 3 }, response.ThreatLevels.Select(l => l.Number));
+            Assert.Equal(new[] { true, false, true }, response.ThreatLevels.Select(l => l.IsActive));
+        }
+
+        [Fact]
+        public async Task CredentialHolders_AreAnswered()
+        {
+            var response = await _bus.RequestAsync<ICredentialHolderRequest, ICredentialHolderResponse>(Request("DIV-A", 2));
+
+            Assert.Equal(new[] { "Ada", "Bo" }, response.CredentialHolders.Select(h => h.FirstName));
+            Assert.Equal("2", response.PagingResponse.NextCursor);
+        }
+
+        [Fact]
+        public async Task Credentials_AreAnswered()
+        {
+            var response = await _bus.RequestAsync<ICredentialRequest, ICredentialResponse>(Request("DIV-A"));
+
+            Assert.Equal(new[] { "1001", "1002", "1003" }, response.Credentials.Select(c => c.CredentialNo));
+            Assert.Null(response.PagingResponse.NextCursor);
+        }
+
+        [Fact]
+        public async Task OssSoCards_TheLastPageHasNoNextCursor()
+        {
+            var response = await _bus.RequestAsync<IOssSoCardsRequest, IOssSoCardsResponse>(Request("DIV-A", 2, "2"));
+
+            Assert.Equal(new[] { "OSS-3" }, response.Cards.Select(c => c.Id));
+            Assert.Null(response.PagingResponse.NextCursor);
+        }
+
+        [Fact]
+        public async Task Areas_AreThoseOfTheGrantedDivisionsOnly()
+        {
+            var response = await _bus.RequestAsync<IAreasRequest, IAreasResponse>(Request("DIV-B"));
+
+            var area = Assert.Single(response.Areas);
+            Assert.Equal("AREA-B", area.Id);
+            Assert.Null(response.PagingResponse.NextCursor);
+        }
+
+        [Fact]
+        public async Task RequestOfAnotherDomain_ThatItsConsumerChecks_GetsNoReply()
+        {
+            await Assert.ThrowsAsync<RequestTimeoutException>(() =>
+                _bus.RequestAsync<IDevicesRequest, IDevicesResponse>(new { DomainId = "OTHER", UserContext = BusFixture.User("DIV-A") }, 3));
+        }
+
+        [Fact]
+        public async Task RequestOfAnotherDomain_ThatOnlyTheBusFilterChecks_GetsNoReply()
+        {
+            await Assert.ThrowsAsync<RequestTimeoutException>(() =>
+                _bus.RequestAsync<ICredentialRequest, ICredentialResponse>(new { DomainId = "OTHER", UserContext = BusFixture.User("DIV-A") }, 3));
+        }
+
+        [Fact]
+        public async Task SendVersionCommand_PublishesTheServiceFactThenTheProductFact()
+        {
+            var facts = new List<IVersionFact>();
+            var bothReceived = new TaskCompletionSource();
+            var handle = _bus.Client.ConnectReceiveEndpoint(e =>
+            {
+                // One message at a time, so that the facts are handled in the order they arrive.
+                e.PrefetchCount = 1;
+                e.Handler<IVersionFact>(context =>
+                {
+                    lock (facts)
+                    {
+                        facts.Add(context.Message);
+                        if (facts.Count == 2)
+                        {
+                            bothReceived.TrySetResult();
+                        }
+                    }
+
+                    return Task.CompletedTask;
+                });
+            });
+            await handle.Ready;
+
+            try
+            {
+                await _bus.Client.Publish<ISendVersionCommand>(new { });
+                await bothReceived.Task.WaitAsync(System.TimeSpan.FromSeconds(10));
+            }
+            finally
+            {
+                await handle.StopAsync();
+            }
+
+            Assert.Equal(new[] { "AccessManagementSystemAccess", "AccessManagementSystem" }, facts.Select(f => f.Id));
+            Assert.NotNull(facts[0].Version);
         }
     }
 }
