@@ -177,28 +177,23 @@ namespace Ixdalin.Access.Api.Tests
         }
 
         [Fact]
-        public async Task SendVersionCommand_PublishesTheServiceFactThenTheProductFact()
+        public async Task SendVersionCommand_PublishesTheServiceFactAndTheProductFact()
         {
             var facts = new List<IVersionFact>();
             var bothReceived = new TaskCompletionSource();
-            var handle = _bus.Client.ConnectReceiveEndpoint(e =>
+            var handle = _bus.Client.ConnectReceiveEndpoint(e => e.Handler<IVersionFact>(context =>
             {
-                // One message at a time, so that the facts are handled in the order they arrive.
-                e.PrefetchCount = 1;
-                e.Handler<IVersionFact>(context =>
+                lock (facts)
                 {
-                    lock (facts)
+                    facts.Add(context.Message);
+                    if (facts.Count == 2)
                     {
-                        facts.Add(context.Message);
-                        if (facts.Count == 2)
-                        {
-                            bothReceived.TrySetResult();
-                        }
+                        bothReceived.TrySetResult();
                     }
+                }
 
-                    return Task.CompletedTask;
-                });
-            });
+                return Task.CompletedTask;
+            }));
             await handle.Ready;
 
             try
@@ -211,8 +206,10 @@ namespace Ixdalin.Access.Api.Tests
                 await handle.StopAsync();
             }
 
-            Assert.Equal(new[] { "AccessManagementSystemAccess", "AccessManagementSystem" }, facts.Select(f => f.Id));
-            Assert.NotNull(facts[0].Version);
+            // Both publishes run at once, so the facts may arrive in either order.
+            var serviceFact = Assert.Single(facts, f => f.Id == "AccessManagementSystemAccess");
+            Assert.Single(facts, f => f.Id == "AccessManagementSystem");
+            Assert.NotNull(serviceFact.Version);
         }
     }
 }
