@@ -8,7 +8,6 @@ using System.Text.Json;
 using Ixdalin.Ace.Services.Models;
 using Ixdalin.Ace.Services.Models.Configurations;
 using Ixdalin.Ace.Services.Models.Credentials;
-using Ixdalin.Ace.Services.Models.Events;
 using Ixdalin.MessageBroker.Contracts.Payloads;
 using Ixdalin.MessageBroker.Contracts.RequestResponse.MessageState;
 

@@ -48,13 +48,19 @@ namespace Ixdalin.StateService
             var bus = CreateBus(rabbitMqHost, AceData.Load(dataFile));
 
             var stopped = new TaskCompletionSource();
-            using var interrupt = PosixSignalRegistration.Create(PosixSignal.SIGINT, c => { c.Cancel = true; stopped.TrySetResult(); });
-            using var terminate = PosixSignalRegistration.Create(PosixSignal.SIGTERM, c => { c.Cancel = true; stopped.TrySetResult(); });
+            using var interrupt = PosixSignalRegistration.Create(PosixSignal.SIGINT, Stop);
+            using var terminate = PosixSignalRegistration.Create(PosixSignal.SIGTERM, Stop);
 
             await bus.StartAsync();
             Console.WriteLine($"State service stand-in listening on RabbitMQ at {rabbitMqHost}");
             await stopped.Task;
             await bus.StopAsync();
+
+            void Stop(PosixSignalContext context)
+            {
+                context.Cancel = true;
+                stopped.TrySetResult();
+            }
         }
     }
 }
