@@ -4,6 +4,9 @@ using Ixdalin.MessageBroker.Contracts.Payloads;
 
 namespace Ixdalin.Access.Api.Extensions
 {
+    /// <summary>
+    /// Checks of what a command type does
+    /// </summary>
     public static class CommandTypeExtensions
     {
         /// <summary>A grant access command for the inbound direction.</summary>

@@ -4,6 +4,9 @@ using Ixdalin.MessageBroker.Contracts.Payloads;
 
 namespace Ixdalin.Access.Api.Extensions
 {
+    /// <summary>
+    /// Helpers for the user context of a request
+    /// </summary>
     public static class UserContextExtensions
     {
         /// <summary>
