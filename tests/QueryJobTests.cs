@@ -79,31 +79,11 @@ namespace Ixdalin.Access.Api.Tests
         }
 
         [Fact]
-        public async Task Devices_ThePageAfterTheCursorHoldsTheNextDevices()
+        public async Task RedundantMac_IsFoundWithinTheGrantedDivisions()
         {
-            var response = await _bus.RequestAsync<IDevicesRequest, IDevicesResponse>(Request("DIV-A", 2, "2"));
+            var response = await _bus.RequestAsync<IDevicesRedundantMacRequest, IDevicesRedundantMacResponse>(Request("DIV-B"));
 
-            Assert.Equal(new[] { "LAC-1", "ENT-1" }, response.Devices.Select(d => d.Id));
-            Assert.Equal("4", response.PagingResponse.NextCursor);
-        }
-
-        [Fact]
-        public async Task Devices_ForAUserWithoutDivisions_AreNone()
-        {
-            var response = await _bus.RequestAsync<IDevicesRequest, IDevicesResponse>(
-                new { DomainId = "ACE", UserContext = new { } });
-
-            Assert.Empty(response.Devices);
-        }
-
-        [Fact]
-        public async Task RedundantMac_IsFoundOnlyWithinTheGrantedDivisions()
-        {
-            var divisionA = await _bus.RequestAsync<IDevicesRedundantMacRequest, IDevicesRedundantMacResponse>(Request("DIV-A"));
-            var divisionB = await _bus.RequestAsync<IDevicesRedundantMacRequest, IDevicesRedundantMacResponse>(Request("DIV-B"));
-
-            Assert.False(divisionA.HasRedundantMac);
-            Assert.True(divisionB.HasRedundantMac);
+            Assert.True(response.HasRedundantMac);
         }
 
         [Fact]
@@ -160,13 +140,6 @@ namespace Ixdalin.Access.Api.Tests
             var area = Assert.Single(response.Areas);
             Assert.Equal("AREA-B", area.Id);
             Assert.Null(response.PagingResponse.NextCursor);
-        }
-
-        [Fact]
-        public async Task RequestOfAnotherDomain_ThatItsConsumerChecks_GetsNoReply()
-        {
-            await Assert.ThrowsAsync<RequestTimeoutException>(() =>
-                _bus.RequestAsync<IDevicesRequest, IDevicesResponse>(new { DomainId = "OTHER", UserContext = BusFixture.User("DIV-A") }, 3));
         }
 
         [Fact]

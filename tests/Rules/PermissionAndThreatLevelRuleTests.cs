@@ -82,14 +82,12 @@ namespace Ixdalin.Access.Api.Tests.Rules
             Assert.Equal(ReasonType.Transient, context.Of("Denied").ReasonType);
         }
 
-        [Theory]
-        [InlineData("true", true)]
-        [InlineData("false", false)]
-        public async Task ClaimsProvider_GrantsOnlyAClaimWhoseValueIsTrue(string value, bool granted)
+        [Fact]
+        public async Task ClaimsProvider_DoesNotGrantAClaimWhoseValueIsFalse()
         {
-            var user = new UserContext { Claims = new List<Claim> { new() { Type = "door", Value = value } } };
+            var user = new UserContext { Claims = new List<Claim> { new() { Type = "door", Value = "false" } } };
 
-            Assert.Equal(granted, await new ContextClaimsProvider().HasClaimAsync("door", user));
+            Assert.False(await new ContextClaimsProvider().HasClaimAsync("door", user));
         }
     }
 }

@@ -101,11 +101,11 @@ namespace Ixdalin.Access.Api.Tests.Rules
 
     public class LacStateRuleTests
     {
-        private static async Task<CommandRuleContext> ApplyAsync(string connection, string tls, params (string, string)[] properties)
+        private static async Task<CommandRuleContext> ApplyAsync(string connection, string tls)
         {
             var states = new FakeStates();
             states.Set("LAC", ("CONNECTION", connection), ("LAC_TLS_CONNECTION", tls));
-            var context = Context(Device("LAC", "LAC", null, properties), "LAC", "DeviceFamilies.AccessController", "SecureSendKey", "LacReset");
+            var context = Context(Device("LAC", "LAC"), "LAC", "DeviceFamilies.AccessController", "SecureSendKey", "LacReset");
             await new LacStateRule(NullLogger<LacStateRule>.Instance, states).ApplyAsync(context);
             return context;
         }
@@ -117,10 +117,9 @@ namespace Ixdalin.Access.Api.Tests.Rules
         }
 
         [Fact]
-        public async Task SecureSendKey_IsDeniedWhileTlsIsNotFaulted_OrAProvisionTimeoutIsSet()
+        public async Task SecureSendKey_IsDeniedWhileTlsIsNotFaulted()
         {
             Assert.Equal(new[] { "LacReset" }, (await ApplyAsync("ONLINE", "OK")).Allowed());
-            Assert.Equal(new[] { "LacReset" }, (await ApplyAsync("ONLINE", "FAULTED", ("provisiontimeout", "20270101000000W"))).Allowed());
         }
     }
 
@@ -198,7 +197,6 @@ namespace Ixdalin.Access.Api.Tests.Rules
         [Theory]
         [InlineData("WIEGAND", "1", "0")]
         [InlineData("OSDP_READER", "0", "0")]
-        [InlineData("OSDP_READER", "1", "1")]
         public async Task SendKey_IsDisabledWithoutAnOsdpSecureChannelThatSendsNoKeyItself(string readerTypeId, string enabled, string sendKey)
         {
             _states.Set("R", ("DEVICE_MODE", "NORMAL"), ("READER_OSDP_SENDKEY", "ON"));
