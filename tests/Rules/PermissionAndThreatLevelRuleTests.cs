@@ -3,6 +3,8 @@ using System.Threading.Tasks;
 using Ixdalin.Access.Api.Application.Services.CommandContexts;
 using Ixdalin.Access.Api.Application.Services.CommandContexts.RuleHelpers;
 using Ixdalin.Access.Api.Application.Services.CommandContexts.Rules;
+using Ixdalin.Ace.Services;
+using Ixdalin.Ace.Services.Utils;
 using Ixdalin.MessageBroker.Contracts.Payloads;
 using Microsoft.Extensions.Logging.Abstractions;
 using Xunit;
@@ -15,17 +17,17 @@ namespace Ixdalin.Access.Api.Tests.Rules
     {
         private static async Task<CommandRuleContext> ApplyAsync(string macThreatLevel, params int[] activeLevels)
         {
-            var levels = new FakeThreatLevels();
+            var data = new AceData();
             for (var number = 1; number <= 3; number++)
             {
-                levels.Levels.Add(new ThreatLevel { Number = number, IsActive = System.Array.IndexOf(activeLevels, number) >= 0 });
+                data.ThreatLevels.Add(new ThreatLevel { Number = number, IsActive = System.Array.IndexOf(activeLevels, number) >= 0 });
             }
 
             var states = new FakeStates();
             states.Set("MAC", ("MAC_THREAT_LEVEL", macThreatLevel));
             var context = Context(Device("MAC", "MAC"), "MAC", "DeviceFamilies.MainAccessController", "MacDeactivateThreatLevel",
                 "MacActivateThreatLevel-01", "MacActivateThreatLevel-02", "MacActivateThreatLevel-03", "MacSwitch");
-            await new ThreatLevelRule(NullLogger<ThreatLevelRule>.Instance, states, levels).ApplyAsync(context);
+            await new ThreatLevelRule(NullLogger<ThreatLevelRule>.Instance, states, new AceDataServices(data)).ApplyAsync(context);
             return context;
         }
 

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using Ixdalin.Access.Api.Application.Services.CommandContexts;
 using Ixdalin.Access.Api.Application.Services.CommandContexts.RuleHelpers;
 using Ixdalin.Access.Api.Models.ContextualCommands;
-using Ixdalin.Ace.Services.Configurations;
 using Ixdalin.Ace.Services.Models.Configurations;
 using Ixdalin.MessageBroker.Contracts.Payloads;
 
@@ -49,14 +48,6 @@ namespace Ixdalin.Access.Api.Tests.Rules
         public HashSet<string> Granted { get; } = new();
 
         public Task<bool> HasClaimAsync(string claimType, UserContext userContext) => Task.FromResult(Granted.Contains(claimType));
-    }
-
-    internal class FakeThreatLevels : IThreatLevelService
-    {
-        public List<Ace.Services.Models.Configurations.ThreatLevel> Levels { get; } = new();
-
-        public Task<IEnumerable<Ace.Services.Models.Configurations.ThreatLevel>> QueryAsync(ThreatLevelDomainQuery query) =>
-            Task.FromResult(Levels.Where(l => query.IsActive == null || l.IsActive == query.IsActive));
     }
 
     internal static class Rule
