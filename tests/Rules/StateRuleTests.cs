@@ -111,15 +111,17 @@ namespace Ixdalin.Access.Api.Tests.Rules
         }
 
         [Fact]
-        public async Task OfflineConnection_DeniesAll_ButAFaultedTlsConnectionStillOffersSecureSendKey()
+        public async Task OfflineConnection_DeniesAll_EvenSecureSendKeyWhenTlsIsFaulted()
         {
-            Assert.Equal(new[] { "SecureSendKey" }, (await ApplyAsync("OFFLINE", "FAULTED")).Allowed());
+            Assert.Empty((await ApplyAsync("OFFLINE", "FAULTED")).Allowed());
         }
 
-        [Fact]
-        public async Task SecureSendKey_IsDeniedWhileTlsIsNotFaulted()
+        [Theory]
+        [InlineData("OK", new[] { "LacReset" })]
+        [InlineData("FAULTED", new[] { "SecureSendKey", "LacReset" })]
+        public async Task SecureSendKey_IsOfferedOnlyWhileTlsIsFaulted(string tls, string[] allowed)
         {
-            Assert.Equal(new[] { "LacReset" }, (await ApplyAsync("ONLINE", "OK")).Allowed());
+            Assert.Equal(allowed, (await ApplyAsync("ONLINE", tls)).Allowed());
         }
     }
 

@@ -68,12 +68,12 @@ namespace Ixdalin.Access.Api.Application.Services.CommandContexts.Rules
             // Enable/Disable lac connection commands according to the connection state value
             foreach (var state in states)
             {
-                // An offline Connection state disables all commands, but only breaks the loop: the
-                // TLS check below still runs and can re-allow SecureSendKey.
+                // An offline Connection state disables all commands and ends the rule, so the TLS
+                // check below cannot re-allow SecureSendKey.
                 if (state.TypeId == StateTypeIds.TypeConnection && state.Value == StateValues.ValueOffline)
                 {
                     context.SetNotAllowed(ReasonType.Transient);
-                    break;
+                    return;
                 }
             }
 
