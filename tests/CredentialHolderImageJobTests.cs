@@ -44,5 +44,11 @@ namespace Ixdalin.Access.Api.Tests
             Assert.Equal(System.Drawing.Imaging.ImageFormat.Png, image.RawFormat);
             Assert.Equal((width, height), (image.Width, image.Height));
         }
+
+        [Fact]
+        public async Task APhotoThatCannotBeScaled_ReachesTheRequesterAsAFault_NotAsNoPhoto()
+        {
+            await Assert.ThrowsAsync<MassTransit.RequestFaultException>(() => ImageAsync("CH-1", 1, null));
+        }
     }
 }

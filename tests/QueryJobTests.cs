@@ -143,6 +143,21 @@ namespace Ixdalin.Access.Api.Tests
         }
 
         [Fact]
+        public async Task AQueryThatFails_ReachesTheRequesterAsAFault_NotAsAnEmptyPage()
+        {
+            var request = Request("DIV-A", cursor: "not-a-cursor");
+
+            await Assert.ThrowsAsync<RequestFaultException>(() => _bus.RequestAsync<ICredentialRequest, ICredentialResponse>(request));
+            await Assert.ThrowsAsync<RequestFaultException>(() => _bus.RequestAsync<IDeviceTypesRequest, IDeviceTypesResponse>(request));
+            await Assert.ThrowsAsync<RequestFaultException>(() => _bus.RequestAsync<IDevicesRequest, IDevicesResponse>(request));
+            await Assert.ThrowsAsync<RequestFaultException>(() => _bus.RequestAsync<IAreasRequest, IAreasResponse>(request));
+            await Assert.ThrowsAsync<RequestFaultException>(() => _bus.RequestAsync<ICommandTypesRequest, ICommandTypesResponse>(request));
+            await Assert.ThrowsAsync<RequestFaultException>(() => _bus.RequestAsync<ICredentialHolderRequest, ICredentialHolderResponse>(request));
+            await Assert.ThrowsAsync<RequestFaultException>(() => _bus.RequestAsync<IEventTypesRequest, IEventTypesResponse>(request));
+            await Assert.ThrowsAsync<RequestFaultException>(() => _bus.RequestAsync<IOssSoCardsRequest, IOssSoCardsResponse>(request));
+        }
+
+        [Fact]
         public async Task RequestOfAnotherDomain_ThatOnlyTheBusFilterChecks_GetsNoReply()
         {
             await Assert.ThrowsAsync<RequestTimeoutException>(() =>

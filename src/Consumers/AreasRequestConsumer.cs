@@ -76,7 +76,7 @@ namespace Ixdalin.Access.Api.Consumers
                 AreaDomainQueryResponse domainAreasResponse = await _areaService.QueryAsync(areaDomainQuery);
                 AreaQueryResponse areaQueryResponse = _mapper.Map<AreaQueryResponse>(domainAreasResponse);
                 // ToList maps every area here, so a mapping exception is raised inside the try
-                // block and turns into an empty reply.
+                // block and reaches the requester as a fault.
                 IList<AreaPayload> areas = areaQueryResponse.Results.Select(area => _mapper.Map<AreaPayload>(area)).ToList();
 
                 // The cursor from the query response is wrapped unchanged, so a null cursor means
@@ -86,9 +86,7 @@ namespace Ixdalin.Access.Api.Consumers
             catch (Exception ex)
             {
                 _logger.LogError(ex, "Failed to handle areas request");
-                // A failure produces an empty area list with a null cursor, which is the same
-                // shape as a query with no matches.
-                return new AreasResponse(Array.Empty<AreaPayload>(), new PagingResponse(null));
+                throw;
             }
         }
 

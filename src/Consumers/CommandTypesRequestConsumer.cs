@@ -84,9 +84,8 @@ namespace Ixdalin.Access.Api.Consumers
             {
                 _logger.LogError(e, $"Failed to handle command types request");
 
-                // On any failure the requester still gets a reply: an empty page with a null
-                // cursor, which looks the same as an empty result.
-                return new CommandTypesResponse(Array.Empty<CommandType>(), new PagingResponse(null));
+                // On any failure the requester gets a fault, not an empty page.
+                throw;
             }
         }
 
@@ -94,8 +93,8 @@ namespace Ixdalin.Access.Api.Consumers
         {
             public CommandTypesResponse(IList<CommandType> commandTypes, PagingResponse pagingResponse)
             {
-                // Both arguments are required; the error path passes an empty array and a null
-                // cursor inside a PagingResponse, never null itself.
+                // Both arguments are required; a null cursor is passed inside a PagingResponse,
+                // never null itself.
                 CommandTypes = commandTypes ?? throw new ArgumentNullException(nameof(commandTypes));
                 PagingResponse = pagingResponse ?? throw new ArgumentNullException(nameof(pagingResponse));
             }

@@ -37,8 +37,8 @@ namespace Ixdalin.Access.Api.Consumers
                 return;
             }
 
-            // HandleRequestAsync never returns null, so a response is always sent once the message
-            // is present.
+            // HandleRequestAsync never returns null: it answers or throws, and a throw reaches the
+            // requester as a fault.
             var response = await HandleRequestAsync(context.Message);
 
             if (response != null)
@@ -61,7 +61,7 @@ namespace Ixdalin.Access.Api.Consumers
 
                 if (credentialHolderPhoto == null)
                 {
-                    // A missing photo and a failure both produce a response with a null image.
+                    // A missing photo produces a response with a null image.
                     return new CredentialHolderImageResponse(null);
                 }
 
@@ -76,7 +76,7 @@ namespace Ixdalin.Access.Api.Consumers
             catch (System.Exception ex)
             {
                 _logger.LogError(ex, $"Failed to handle credential holder image request");
-                return new CredentialHolderImageResponse(null);
+                throw;
             }
         }
 
@@ -132,7 +132,7 @@ namespace Ixdalin.Access.Api.Consumers
         private class CredentialHolderImageResponse : ICredentialHolderImageResponse
         {
             /// <summary>
-            /// Image may be null, meaning no photo is available or the request failed.
+            /// Image may be null, meaning no photo is available.
             /// </summary>
             public CredentialHolderImageResponse(Image image)
             {

@@ -62,8 +62,8 @@ namespace Ixdalin.Access.Api.Consumers
         /// </summary>
         private async Task<CredentialHolderResponse> HandleRequestAsync(ICredentialHolderRequest request)
         {
-            // Any failure, whether in mapping or in the service, is caught here, so the requester
-            // always gets a reply rather than a fault.
+            // Any failure, whether in mapping or in the service, is logged here and rethrown, so
+            // the requester gets a fault rather than an empty reply.
             try
             {
                 var credentialHolderDomainQuery = _mapper.Map<CredentialHolderDomainQuery>(request);
@@ -80,9 +80,7 @@ namespace Ixdalin.Access.Api.Consumers
             catch (Exception ex)
             {
                 _logger.LogError(ex, "Failed to handle credential holder request");
-                // On failure the reply holds an empty list and a null cursor, which looks the same
-                // as a query that found nothing.
-                return new CredentialHolderResponse(Array.Empty<CredentialHolder>(), new PagingResponse(null));
+                throw;
             }
         }
 

@@ -61,8 +61,8 @@ namespace Ixdalin.Access.Api.Consumers
         /// </summary>
         private async Task<CredentialResponse> HandleRequestAsync(ICredentialRequest request)
         {
-            // Exceptions from mapping or the service are logged and turned into an empty reply, so
-            // nothing is rethrown to the bus.
+            // Exceptions from mapping or the service are logged and rethrown, so the requester gets
+            // a fault rather than an empty reply.
             try
             {
                 var credentialDomainQuery = _mapper.Map<CredentialDomainQuery>(request);
@@ -77,9 +77,7 @@ namespace Ixdalin.Access.Api.Consumers
             catch (Exception ex)
             {
                 _logger.LogError(ex, "Failed to handle credential request");
-                // A failed query is answered with no credentials and a null cursor, which cannot
-                // be told apart from an empty result.
-                return new CredentialResponse(Array.Empty<Credential>(), new PagingResponse(null));
+                throw;
             }
         }
 

@@ -70,8 +70,8 @@ namespace Ixdalin.Access.Api.Consumers
         /// </summary>
         private async Task<DeviceTypesResponse> HandleRequestAsync(IDeviceTypesRequest request)
         {
-            // Every exception in mapping or in the query is logged and answered with an empty
-            // reply, so the bus never sees a fault.
+            // Every exception in mapping or in the query is logged and rethrown, so the requester
+            // gets a fault rather than an empty reply.
             try
             {
                 var deviceTypeDomainQuery = _mapper.Map<DeviceTypeDomainQuery>(request);
@@ -86,9 +86,7 @@ namespace Ixdalin.Access.Api.Consumers
             catch (Exception ex)
             {
                 _logger.LogError(ex, "Failed to handle device types request");
-                // The error reply has no device types and a null cursor, which requesters will
-                // read as "no more pages".
-                return new DeviceTypesResponse(Array.Empty<DeviceType>(), new PagingResponse(null));
+                throw;
             }
         }
 

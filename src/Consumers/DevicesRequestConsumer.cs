@@ -77,7 +77,7 @@ namespace Ixdalin.Access.Api.Consumers
                 DeviceDomainQueryResponse domainDevicesResponse = await _deviceService.QueryAsync(deviceDomainQuery);
                 DeviceQueryResponse deviceQueryResponse = _mapper.Map<DeviceQueryResponse>(domainDevicesResponse);
                 // ToList maps every device here, so a mapping exception is raised inside the try
-                // block and turns into an empty reply.
+                // block and reaches the requester as a fault.
                 IList<Device> devices = deviceQueryResponse.Results.Select(device => _mapper.Map<Device>(device)).ToList();
 
                 // The cursor from the query response is wrapped unchanged, so a null cursor means
@@ -87,9 +87,7 @@ namespace Ixdalin.Access.Api.Consumers
             catch (Exception ex)
             {
                 _logger.LogError(ex, "Failed to handle devices request");
-                // A failure produces an empty device list with a null cursor, which is the same
-                // shape as a query with no matches.
-                return new DevicesResponse(Array.Empty<Device>(), new PagingResponse(null));
+                throw;
             }
         }
 

@@ -55,8 +55,8 @@ namespace Ixdalin.Access.Api.Consumers
         }
 
         /// <summary>
-        /// Never throws: any mapping or service failure becomes an empty list with a default paging
-        /// block, so the caller always receives a well-formed reply instead of a fault.
+        /// Any mapping or service failure is logged and rethrown, so the caller receives a fault
+        /// instead of an empty list.
         /// </summary>
         private async Task<EventTypesResponse> HandleRequestAsync(IEventTypesRequest request)
         {
@@ -76,7 +76,7 @@ namespace Ixdalin.Access.Api.Consumers
             {
                 _logger.LogError(e, "Failed to handle event types request");
 
-                return new EventTypesResponse(Array.Empty<MessageBroker.Contracts.Payloads.EventType>(), new PagingResponse());
+                throw;
             }
         }
 
@@ -86,8 +86,7 @@ namespace Ixdalin.Access.Api.Consumers
                 System.Collections.Generic.IList<MessageBroker.Contracts.Payloads.EventType> eventTypes,
                 PagingResponse pagingResponse)
             {
-                // Both arguments are required; the failure path passes an empty array rather than
-                // null to satisfy this.
+                // Both arguments are required.
                 EventTypes = eventTypes ?? throw new ArgumentNullException(nameof(eventTypes));
                 PagingResponse = pagingResponse ?? throw new ArgumentNullException(nameof(pagingResponse));
             }

@@ -43,8 +43,7 @@ namespace Ixdalin.Access.Api.Consumers
                 return;
             }
 
-            // Assigned on both the success and the failure path before the finally block responds,
-            // so the reply is never null.
+            // Assigned only on the success path; a failure is rethrown and leaves it null.
             OssSoCardsResponse response = null;
 
             try
@@ -55,7 +54,7 @@ namespace Ixdalin.Access.Api.Consumers
                 var ossSoCardQueryResponse = _mapper.Map<OssSoCardDomainQueryResponse, OssSoCardQueryResponse>(domainOssSoCardDomainQueryResponse);
 
                 // Each domain card is mapped one by one; an exception from any single card
-                // discards the whole page and yields the empty fallback.
+                // discards the whole page and faults the request.
                 response = new OssSoCardsResponse(
                     ossSoCardQueryResponse.Results.Select(card => _mapper.Map<AceOssSoCard, OssSoCard>(card)).ToList(),
                     new PagingResponse(ossSoCardQueryResponse.NextCursor));
@@ -64,15 +63,17 @@ namespace Ixdalin.Access.Api.Consumers
             {
                 _logger.LogError(e, "Failed to handle OssSo card request");
 
-                // An empty list with default paging tells the requester no cards were found, and
-                // the error itself is only visible in the log.
-                response = new OssSoCardsResponse(Array.Empty<OssSoCard>(), new PagingResponse());
+                // The requester gets a fault, not an empty list that reads as no cards found.
+                throw;
             }
             finally
             {
-                // Responding in finally guarantees exactly one reply per valid message; if
-                // RespondAsync itself throws, that exception escapes Consume.
-                await context.RespondAsync(response);
+                // A successful query gets exactly one reply here; if RespondAsync itself throws,
+                // that exception escapes Consume.
+                if (response != null)
+                {
+                    await context.RespondAsync(response);
+                }
             }
         }
 

@@ -46,8 +46,8 @@ namespace Ixdalin.Access.Api.Consumers
         }
 
         /// <summary>
-        /// Never throws; on any failure it returns an empty list so the requester still gets an
-        /// answer, without a paging block because this reply has none.
+        /// On any failure it logs and rethrows, so the requester gets a fault rather than an empty
+        /// list. The reply has no paging block.
         /// </summary>
         private async Task<ThreatLevelsResponse> HandleRequestAsync(IThreatLevelsRequest request)
         {
@@ -64,7 +64,7 @@ namespace Ixdalin.Access.Api.Consumers
             {
                 _logger.LogError(e, "Failed to handle threat levels request");
 
-                return new ThreatLevelsResponse(Array.Empty<MessageBroker.Contracts.Payloads.ThreatLevel>());
+                throw;
             }
         }
 
@@ -72,7 +72,7 @@ namespace Ixdalin.Access.Api.Consumers
         {
             public ThreatLevelsResponse(System.Collections.Generic.IList<MessageBroker.Contracts.Payloads.ThreatLevel> levels)
             {
-                // Null is rejected; the failure path supplies an empty array instead.
+                // Null is rejected.
                 ThreatLevels = levels ?? throw new ArgumentNullException(nameof(levels));
             }
 
