@@ -66,10 +66,10 @@ namespace Ixdalin.Access.Api.Consumers
                 }
 
                 // The name aside, the photo arrives and leaves as raw image bytes; without limits
-                // it is returned untouched in its original format.
+                // it is returned untouched in its original format and type, else as a PNG.
                 var base64Image = ResizeBase64Image(credentialHolderPhoto.Image, request.MaxWidth, request.MaxHeight);
 
-                var image = new Image(credentialHolderPhoto.ImageType, base64Image);
+                var image = new Image(ReferenceEquals(base64Image, credentialHolderPhoto.Image) ? credentialHolderPhoto.ImageType : "image/png", base64Image);
 
                 return new CredentialHolderImageResponse(image);
             }
@@ -88,12 +88,12 @@ namespace Ixdalin.Access.Api.Consumers
             }
 
             // With at least one limit the result is always re-encoded as PNG, whatever the source
-            // type, while the stored image type is still reported.
+            // type.
             using (var stream = new MemoryStream(base64Image))
             using (var resizedImage = new MemoryStream())
             {
-                var image = System.Drawing.Image.FromStream(stream, true);
-                var resized = ScaleImage(image, maxWidth, maxHeight);
+                using var image = System.Drawing.Image.FromStream(stream, true);
+                using var resized = ScaleImage(image, maxWidth, maxHeight);
                 resized.Save(resizedImage, ImageFormat.Png);
                 return resizedImage.ToArray();
             }
