@@ -48,7 +48,7 @@ namespace Ixdalin.Access.Api.Application.Services.CommandContexts.RuleHelpers
 
             if (area == null)
             {
-                _logger.LogWarning("Failed to find area matching area id", areaId);
+                _logger.LogWarning("Failed to find area matching area id {areaId}", areaId);
             }
 
             return area;

@@ -1,6 +1,7 @@
 using Ixdalin.Access.Api.Application.Services.CommandContexts.Constants;
 using Ixdalin.Access.Api.Models.ContextualCommands;
 using Ixdalin.MessageBroker.Contracts.Payloads;
+using Ixdalin.MessageBroker.Contracts.RequestResponse.MessageState;
 using Ixdalin.MessageBroker.Contracts.RequestResponse.States;
 using MassTransit;
 using Microsoft.Extensions.Logging;
@@ -138,14 +139,14 @@ namespace Ixdalin.Access.Api.Application.Services.CommandContexts.RuleHelpers
             var response = await _statesClient.GetResponse<IStatesResponse>(statesRequest);
             var states = response?.Message?.States;
 
-            // The key is created before the states are read, so a response with no States throws
-            // in the loop below but still leaves an empty list cached.
+            // The key is created before the states are read, so a response with no States leaves
+            // an empty list cached.
             if (!_cache.ContainsKey(sourceId))
             {
                 _cache[sourceId] = new List<State>();
             }
 
-            foreach (var state in states)
+            foreach (var state in states ?? Enumerable.Empty<EntityState>())
             {
                 _cache[sourceId].Add(new State
                 {

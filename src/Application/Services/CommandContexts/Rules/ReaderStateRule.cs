@@ -168,9 +168,9 @@ namespace Ixdalin.Access.Api.Application.Services.CommandContexts.Rules
                     case "CONNECTION":
                         if (state.Value == "OFFLINE")
                         {
-                            // An offline reader blocks everything except DoorRestoreConfiguration
+                            // An offline reader blocks everything except ReaderRestoreConfiguration
                             // and ends the rule.
-                            context.SetNotAllowed(ReasonType.UnsupportedByDevice, ct => ct.Id != "DoorRestoreConfiguration");
+                            context.SetNotAllowed(ReasonType.UnsupportedByDevice, ct => ct.Id != "ReaderRestoreConfiguration");
                             return;
                         }
                         break;
