@@ -52,11 +52,11 @@ namespace Ixdalin.Access.Api.Consumers
         private IEnumerable<IVersionFact> HandleMessage(ISendVersionCommand cmd)
         {
             // Order is fixed: this service's fact is published first, the product fact second.
-            yield return this.HandleMessage1(cmd);
-            yield return this.HandleMessage2(cmd);
+            yield return this.CreateServiceVersionFact(cmd);
+            yield return this.CreateProductVersionFact(cmd);
         }
 
-        private IVersionFact HandleMessage1(ISendVersionCommand c)
+        private IVersionFact CreateServiceVersionFact(ISendVersionCommand c)
         {
             var assembly = Assembly.GetExecutingAssembly();
 
@@ -79,7 +79,7 @@ namespace Ixdalin.Access.Api.Consumers
         /// </summary>
         private const string AmsRegistryPath = @"SOFTWARE\WOW6432Node\Ixdalin Sicherheitssysteme\Access Management System\Access Management System - Server";
 
-        private IVersionFact HandleMessage2(ISendVersionCommand c)
+        private IVersionFact CreateProductVersionFact(ISendVersionCommand c)
         {
             var assembly = Assembly.GetExecutingAssembly();
             var fileVersionInfo = FileVersionInfo.GetVersionInfo(assembly.Location);
