@@ -74,7 +74,7 @@ namespace Ixdalin.Access.Api.Application.Services.CommandContexts
         {
             if (userContext is null)
             {
-                _logger.LogError("Cannot query context without a valid user context.", Array.Empty<object>());
+                _logger.LogError("Cannot query context without a valid user context.");
                 return null;
             }
 
