@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Ixdalin.Access.Api.Application.Services.CommandContexts.RuleHelpers;
 using Ixdalin.Access.Api.Configuration;
+using Ixdalin.Access.Api.Constants;
 using Ixdalin.Ace.Services.Models.Commands;
 using Ixdalin.MessageBroker.Contracts.Payloads;
 using Microsoft.Extensions.Logging;
@@ -50,7 +51,7 @@ namespace Ixdalin.Access.Api.Application.Services.CommandContexts.Rules
         {
             // A missing property, an unparsable value or an unmapped permission all give null, so
             // such commands need no claim at all.
-            if (!commandType.Properties.TryGetValue("CommandTypePropertiesKeys.RequiredPermissionName", out var v)
+            if (!commandType.Properties.TryGetValue(CommandTypePropertiesKeys.RequiredPermissionName, out var v)
                 || !Enum.TryParse<CommandPermission>(v, out var permission))
             {
                 return null;

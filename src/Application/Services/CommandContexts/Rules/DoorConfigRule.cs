@@ -137,7 +137,7 @@ namespace Ixdalin.Access.Api.Application.Services.CommandContexts.Rules
             }
 
             // Get directions
-            var directions = GetDirections(readers).Where(e => e == "I" || e == "O").Distinct().ToList();
+            var directions = GetDirections(readers).Where(e => e == DeviceParameterConstants.DirectionIn || e == DeviceParameterConstants.DirectionOut).Distinct().ToList();
 
             // Only evaluate if there is one direction
             if (directions.Count == 0 || directions.Count >= 2)
@@ -152,8 +152,8 @@ namespace Ixdalin.Access.Api.Application.Services.CommandContexts.Rules
                 // grant access. Example: readers reporting "O", "O" reduce to one direction, "O",
                 // so inbound grant access is not allowed. Readers reporting "I" and "O" give two
                 // directions and nothing is changed.
-                if ((directions[0] == "O" && cmd.CommandType.IsGrantAccessInboundCommand()) ||
-                    (directions[0] == "I" && cmd.CommandType.IsGrantAccessOutboundCommand()))
+                if ((directions[0] == DeviceParameterConstants.DirectionOut && cmd.CommandType.IsGrantAccessInboundCommand()) ||
+                    (directions[0] == DeviceParameterConstants.DirectionIn && cmd.CommandType.IsGrantAccessOutboundCommand()))
                 {
                     cmd.SetNotAllowed(ReasonType.NotConfigured);
                 }

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using Ixdalin.Access.Api.Application.Services.CommandContexts.Constants;
 using Ixdalin.Access.Api.Application.Services.CommandContexts.RuleHelpers;
 using Ixdalin.Access.Api.Models.ContextualCommands;
 using Ixdalin.Ace.Services.Models.Commands;
@@ -38,7 +39,7 @@ namespace Ixdalin.Access.Api.Application.Services.CommandContexts.Rules
             }
 
             // Only reader devices are handled; every other family passes through unchanged.
-            if (context.DeviceType.DeviceFamily != "DeviceFamilies.Reader")
+            if (context.DeviceType.DeviceFamily != DeviceFamilies.Reader)
             {
                 return;
             }
@@ -141,9 +142,9 @@ namespace Ixdalin.Access.Api.Application.Services.CommandContexts.Rules
 
                 // With several READER_OSDP_SENDKEY states, the last one decides. With none, the
                 // command keeps whatever status it had before.
-                foreach (var state in states?.Where(state => state.TypeId == "READER_OSDP_SENDKEY") ?? Enumerable.Empty<State>())
+                foreach (var state in states?.Where(state => state.TypeId == StateTypeIds.TypeReaderOSDPSendKey) ?? Enumerable.Empty<State>())
                 {
-                    if (state.Value == "ON")
+                    if (state.Value == StateValues.ValueOn)
                     {
                         OSDPCommand.SetAllowed();
                         continue;
@@ -165,8 +166,8 @@ namespace Ixdalin.Access.Api.Application.Services.CommandContexts.Rules
             {
                 switch (state.TypeId)
                 {
-                    case "CONNECTION":
-                        if (state.Value == "OFFLINE")
+                    case StateTypeIds.TypeConnection:
+                        if (state.Value == StateValues.ValueOffline)
                         {
                             // An offline reader blocks everything except ReaderRestoreConfiguration
                             // and ends the rule.
@@ -175,8 +176,8 @@ namespace Ixdalin.Access.Api.Application.Services.CommandContexts.Rules
                         }
                         break;
 
-                    case "DEVICE_MODE":
-                        if (state.Value == "BLOCK")
+                    case StateTypeIds.TypeDeviceMode:
+                        if (state.Value == StateValues.ValueBlock)
                         {
                             // Blocked or manual mode leaves only the matching exit command and
                             // restore, and ends the rule before the ASM logic runs.
@@ -185,7 +186,7 @@ namespace Ixdalin.Access.Api.Application.Services.CommandContexts.Rules
                             return;
                         }
 
-                        if (state.Value == "MANUAL")
+                        if (state.Value == StateValues.ValueManual)
                         {
                             context.SetNotAllowed(ReasonType.UnsupportedByDevice,
                                 ct => ct.Id != "DisableManualMode" && ct.Id != "ReaderRestoreConfiguration");
@@ -211,7 +212,7 @@ namespace Ixdalin.Access.Api.Application.Services.CommandContexts.Rules
 
             // Only the ASM toggle that matches the current state stays offered. When no "ASM"
             // state is present, ASM counts as off.
-            var asmState = states.Any(e => e.TypeId == "ASM" && e.Value == "ON");
+            var asmState = states.Any(e => e.TypeId == StateTypeIds.TypeAsm && e.Value == StateValues.ValueOn);
             if (asmState)
             {
                 context.SetNotAllowed(ReasonType.UnsupportedByDevice,

@@ -42,7 +42,7 @@ namespace Ixdalin.Access.Api.Application.Services.CommandContexts.Rules
                 throw new ArgumentNullException(nameof(context));
             }
 
-            if (context.DeviceType.DeviceFamily != "DeviceFamilies.MainAccessController")
+            if (context.DeviceType.DeviceFamily != DeviceFamilies.MainAccessController)
             {
                 return;
             }
