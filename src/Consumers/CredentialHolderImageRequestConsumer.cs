@@ -65,11 +65,11 @@ namespace Ixdalin.Access.Api.Consumers
                     return new CredentialHolderImageResponse(null);
                 }
 
-                // The name aside, the photo arrives and leaves as raw image bytes; without limits
-                // it is returned untouched in its original format and type, else as a PNG.
-                var base64Image = ResizeBase64Image(credentialHolderPhoto.Image, request.MaxWidth, request.MaxHeight);
+                // The photo arrives and leaves as raw image bytes; without limits it is returned
+                // untouched in its original format and type, else as a PNG.
+                var imageData = ResizeImage(credentialHolderPhoto.Image, request.MaxWidth, request.MaxHeight);
 
-                var image = new Image(ReferenceEquals(base64Image, credentialHolderPhoto.Image) ? credentialHolderPhoto.ImageType : "image/png", base64Image);
+                var image = new Image(ReferenceEquals(imageData, credentialHolderPhoto.Image) ? credentialHolderPhoto.ImageType : "image/png", imageData);
 
                 return new CredentialHolderImageResponse(image);
             }
@@ -80,16 +80,16 @@ namespace Ixdalin.Access.Api.Consumers
             }
         }
 
-        private static byte[] ResizeBase64Image(byte[] base64Image, int? maxWidth, int? maxHeight)
+        private static byte[] ResizeImage(byte[] imageData, int? maxWidth, int? maxHeight)
         {
             if (maxHeight is null && maxWidth is null)
             {
-                return base64Image;
+                return imageData;
             }
 
             // With at least one limit the result is always re-encoded as PNG, whatever the source
             // type.
-            using (var stream = new MemoryStream(base64Image))
+            using (var stream = new MemoryStream(imageData))
             using (var resizedImage = new MemoryStream())
             {
                 using var image = System.Drawing.Image.FromStream(stream, true);
