@@ -74,11 +74,11 @@ namespace Ixdalin.Access.Api.Consumers
                 var response = await _commandTypeService.QueryAsync(query);
                 var payload = _mapper.Map<CommandTypeQueryResponse>(response);
 
-                var areas = payload.Results
-                    .Select(area => _mapper.Map<Ixdalin.MessageBroker.Contracts.Payloads.CommandType>(area)).ToList();
+                var commandTypes = payload.Results
+                    .Select(commandType => _mapper.Map<Ixdalin.MessageBroker.Contracts.Payloads.CommandType>(commandType)).ToList();
 
                 // A null cursor from the service is passed through as is.
-                return new CommandTypesResponse(areas, new PagingResponse(payload.NextCursor));
+                return new CommandTypesResponse(commandTypes, new PagingResponse(payload.NextCursor));
             }
             catch (System.Exception e)
             {
