@@ -19,13 +19,13 @@ namespace Ixdalin.Access.Api.Consumers
         IConsumer<IContextualDeviceCommandsRequest>
     {
         private readonly ILogger<ContextualCommandsRequestConsumer> _logger;
-        private readonly IDeviceCommandContextService _deviceCtxCommand;
+        private readonly IDeviceCommandContextService _deviceCommandContextService;
 
         public ContextualCommandsRequestConsumer(ILogger<ContextualCommandsRequestConsumer> logger,
-            IDeviceCommandContextService deviceCtxCommand)
+            IDeviceCommandContextService deviceCommandContextService)
         {
             _logger = logger ?? throw new ArgumentNullException(nameof(logger));
-            _deviceCtxCommand = deviceCtxCommand ?? throw new ArgumentNullException(nameof(deviceCtxCommand));
+            _deviceCommandContextService = deviceCommandContextService ?? throw new ArgumentNullException(nameof(deviceCommandContextService));
         }
 
         public async Task Consume(ConsumeContext<IContextualDeviceCommandsRequest> context)
@@ -82,7 +82,7 @@ namespace Ixdalin.Access.Api.Consumers
         {
             // A null context from the service becomes an empty list, so the requester cannot tell
             // an unknown device from one with no commands.
-            var ctx = await _deviceCtxCommand.QueryAsync(request.DeviceId, request.UserContext);
+            var ctx = await _deviceCommandContextService.QueryAsync(request.DeviceId, request.UserContext);
 
             if (ctx is null)
             {
